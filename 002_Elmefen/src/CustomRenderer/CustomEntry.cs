@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Elmefen.CustomRenderer
+{
+    public class CustomEntry : Entry
+    {
+        public CustomEntry()
+        {
+        }
+    }
+}

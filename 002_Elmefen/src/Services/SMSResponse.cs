@@ -1,0 +1,7 @@
+namespace Elmefen.Services
+{
+    public class SMSResponse
+    {
+        public string Response { get; set; }
+    }
+}

@@ -1,0 +1,167 @@
+using Elmefen.Models;
+using Elmefen.Services;
+using Prism.Navigation;
+using Prism.Services;
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace Elmefen.ViewModels
+{
+    /// <summary>
+    /// Lists bill receipts filtered by FromDate, ToDate and Term, and exports the current result
+    /// set to CSV. Tapping an item opens it for editing, subject to the signed-in staff's
+    /// permissions.
+    /// </summary>
+    public class ItemsViewModel : ViewModelBase, INavigatedAware
+    {
+        private BillReceipt _selectedItem;
+        private bool _showFilter;
+        private readonly IPageDialogService pageDialogService;
+
+        public ObservableCollection<BillReceipt> Items { get; }
+        public Command LoadItemsCommand { get; }
+        public Command AddItemCommand { get; }
+        public Command<BillReceipt> ItemTapped { get; }
+
+        public Command ShowFilterCommand { get; set; }
+        public Command SearchCommand { get; set; }
+        public Command ExportCommand { get; set; }
+        public bool ShowFilter
+        {
+            get => _showFilter;
+            set => SetProperty(ref _showFilter, value);
+        }
+        public string Term { get; set; }
+        public DateTime FromDate { get; set; }
+        public DateTime ToDate { get; set; }
+
+        private async void OnExportCommand(object obj)
+        {
+            // Reloads with the current filter first, so the export always matches the filter
+            // fields rather than whatever the list last showed.
+            await ExecuteLoadItemsCommand();
+            if (Items.Count == 0)
+            {
+                await pageDialogService.DisplayAlertAsync("Alert", "No data available to export", "Ok");
+            }
+            else
+            {
+                // The file has a fixed name, so each export overwrites the previous one.
+                var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "export.csv");
+                var data = Items.OrderBy(d => d.BillDate).ToList();
+                using (var file = File.CreateText(path))
+                {
+                    // One row is written per payment, so a receipt with three payments gives three
+                    // rows that repeat the receipt columns, and a receipt with no payments writes
+                    // no row at all. Values are joined unquoted, so a comma inside a field shifts
+                    // the columns after it.
+                    file.WriteLine("Id,SNo Number,New SNO,Date,Bill Number,Gate Pass Number,Party Name,Contact Number,Refference,Payer Name,Payment Type,Amount,Payment Ref,Created By,Created On,Updated By");
+                    foreach (var d in data)
+                    {
+                        // The receipt is fetched again by Id, because the list items are used here
+                        // only for their receipt fields and their Payments are not read.
+                        foreach (var p in Bill.GetItemAsync(d.Id.ToString()).Payments)
+                        {
+                            file.WriteLine(d.Id.ToString() + "," + d.BillNumber + "," + ((string.IsNullOrEmpty(d.NewBillNumber) ? "" : d.NewBillNumber)) + "," + d.BillDate.ToString("dd/MM/yyyy") + "," + (string.IsNullOrEmpty(d.BillNumberCustom) ? "" : d.BillNumberCustom) + "," + (string.IsNullOrEmpty(d.GatePassNumber) ? "" : d.GatePassNumber) + "," + d.Party + "," + d.ContactNumber + "," + d.Ref + "," + d.PayerName + "," + p.PaymentType + "," + p.Amount.ToString() + "," + p.Ref + "," + d.CreatedBy + "," + d.CreatedOn.ToString("dd/MM/yyyy hh:mm") + "," + ((string.IsNullOrEmpty(d.UpdatedBy) ? "" : d.UpdatedBy)));
+                        }
+                    }
+                }
+                // Sharing runs only after the using block has closed the file, so the shared file
+                // is complete.
+                await Share.RequestAsync(new ShareFileRequest
+                {
+                    Title = Title,
+                    File = new ShareFile(path)
+                });
+            }
+        }
+        public async override void OnNavigatedTo(INavigationParameters parameters)
+        {
+            await ExecuteLoadItemsCommand();
+        }
+
+        private async void OnSearchCommand(object obj)
+        {
+            await ExecuteLoadItemsCommand();
+        }
+
+        private void OnFilter(object obj)
+        {
+            ShowFilter = !ShowFilter;
+        }
+
+        /// <summary>
+        /// Any exception from the query is swallowed and leaves Items empty or partly filled. The
+        /// finally block always clears IsBusy.
+        /// </summary>
+        private async Task ExecuteLoadItemsCommand()
+        {
+            IsBusy = true;
+
+            try
+            {
+                Items.Clear();
+                foreach (var item in await Bill.GetItemsAsync(FromDate, ToDate, Term))
+                    Items.Add(item);
+                RaisePropertyChanged(nameof(Items));
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                IsBusy = false;
+            }
+        }
+
+        public void OnAppearing()
+        {
+            // Sets IsBusy without clearing it; it is reset only when the next load finishes.
+            IsBusy = true;
+            SelectedItem = null;
+        }
+
+        public BillReceipt SelectedItem
+        {
+            get => _selectedItem;
+            set
+            {
+                // Each selection opens the item, and OnAppearing resets the selection to null, so
+                // the same row can be tapped again.
+                SetProperty(ref _selectedItem, value);
+                OnItemSelected(value);
+            }
+        }
+        private async void OnAddItem(object obj)
+        {
+            if(GlobalData.Staff.AllowAdd)
+            await NavigationService.NavigateAsync("NewItemPage");
+        }
+
+        async void OnItemSelected(BillReceipt item)
+        {
+            if (item == null)
+                return;
+            // A revised bill may be opened only by staff with AllowEdit. Without it, an alert is
+            // shown and the page does not open.
+            if (item.IsRevised && !GlobalData.Staff.AllowEdit)
+            {
+                await pageDialogService.DisplayAlertAsync("Alert", "You are not authorized to edit revised bill.", "Ok");
+            }
+            else
+                await NavigationService.NavigateAsync($"NewItemPage?Id={item.Id}");
+        }
+
+        async void LoadItems()
+        {
+            await ExecuteLoadItemsCommand();
+        }
+
+
+    }
+}
