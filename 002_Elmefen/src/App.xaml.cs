@@ -4,6 +4,8 @@ using Prism;
 using Prism.Ioc;
 using Xamarin.Forms;
 using Elmefen.Models;
+using Elmefen.ViewModels;
+using Elmefen.Views;
 
 namespace Elmefen
 {
@@ -27,6 +29,20 @@ namespace Elmefen
 
             // Navigates by name, so "LoginPage" must match a registered page.
             await NavigationService.NavigateAsync("LoginPage");
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<LoginPage>();
+            containerRegistry.RegisterForNavigation<PrismMasterDetailPage>();
+            containerRegistry.RegisterForNavigation<ItemsPage, ItemsViewModel>();
+            containerRegistry.RegisterForNavigation<NewItemPage, NewItemViewModel>();
+            containerRegistry.RegisterForNavigation<NewStaffPage, NewStaffViewModel>();
+            containerRegistry.RegisterForNavigation<StaffPageList>();
+            containerRegistry.RegisterForNavigation<SettingsPage>();
+            containerRegistry.RegisterForNavigation<Views.SignaturePad>();
+            containerRegistry.Register<IDeviceService, DeviceService>();
         }
 
 

@@ -40,6 +40,22 @@ namespace Elmefen.ViewModels
         public DateTime FromDate { get; set; }
         public DateTime ToDate { get; set; }
 
+        public ItemsViewModel(INavigationService navigationService, IPageDialogService pageDialogService)
+            : base(navigationService)
+        {
+            this.pageDialogService = pageDialogService;
+            Title = "Payments";
+            Items = new ObservableCollection<BillReceipt>();
+            FromDate = DateTime.Today;
+            ToDate = DateTime.Today;
+            LoadItemsCommand = new Command(LoadItems);
+            AddItemCommand = new Command(OnAddItem);
+            ItemTapped = new Command<BillReceipt>(OnItemSelected);
+            ShowFilterCommand = new Command(OnFilter);
+            SearchCommand = new Command(OnSearchCommand);
+            ExportCommand = new Command(OnExportCommand);
+        }
+
         private async void OnExportCommand(object obj)
         {
             // Reloads with the current filter first, so the export always matches the filter

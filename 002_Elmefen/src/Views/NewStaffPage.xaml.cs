@@ -3,8 +3,7 @@ namespace Elmefen.Views
 	using System.CodeDom.Compiler;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
-	using SignaturePad.Forms;
-	using Xamarin.Forms.DataGrid;
+	using global::SignaturePad.Forms;
 	using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 	using System.Xml.Schema;
 	
