@@ -35,6 +35,8 @@ namespace Phone
         static Host()
         {
             Device.PlatformServices = new PlatformServices();
+            Device.Info = new PhoneInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DependencyService.RegisterSingleton<IBlueToothService>(Printer);
             Printer.Folder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create);
@@ -71,10 +73,18 @@ namespace Phone
             return Answers.TryDequeue(out var answer) ? (T)answer : otherwise;
         }
 
-        private static void Show(Page page)
+        /// <summary>Shows the page, and the pages it holds, as the platform does once they are on screen.</summary>
+        private static void Show(Element element)
         {
-            page.IsPlatformEnabled = true;
-            page.SendAppearing();
+            if (element is Page page)
+            {
+                page.IsPlatformEnabled = true;
+                page.SendAppearing();
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                Show(child);
+            }
         }
 
         private class Initializer : IPlatformInitializer
@@ -82,7 +92,16 @@ namespace Phone
             /// <summary>Attaches the platform to the app before its first page is shown.</summary>
             public void RegisterTypes(IContainerRegistry containerRegistry)
             {
-                Application.Current.DescendantAdded += (sender, e) =>
+                var application = Application.Current;
+                application.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Application.MainPage))
+                    {
+                        Show(application.MainPage);
+                    }
+                };
+                application.ModalPushed += (sender, e) => Show(e.Modal);
+                application.DescendantAdded += (sender, e) =>
                 {
                     if (e.Element is Page page)
                     {

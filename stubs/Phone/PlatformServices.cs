@@ -98,4 +98,13 @@ namespace Phone
             return new ResourceDictionary();
         }
     }
+
+    internal class PhoneInfo : DeviceInfo
+    {
+        public override Size PixelScreenSize => new Size(1080, 1920);
+
+        public override Size ScaledScreenSize => new Size(360, 640);
+
+        public override double ScalingFactor => 3;
+    }
 }

@@ -154,17 +154,10 @@ namespace Prism.Services
         Task<string> DisplayActionSheetAsync(string title, string cancelButton, string destroyButton, params string[] otherButtons);
     }
 
-    /// <summary>Shows the dialogs on the current page: the top modal page, else the main page.</summary>
+    /// <summary>Shows the dialogs through the application's main page, which the platform shows above any page.</summary>
     public class PageDialogService : IPageDialogService
     {
-        private static Page CurrentPage
-        {
-            get
-            {
-                var mainPage = Application.Current.MainPage;
-                return mainPage.Navigation.ModalStack.LastOrDefault() ?? mainPage;
-            }
-        }
+        private static Page CurrentPage => Application.Current.MainPage;
 
         public Task DisplayAlertAsync(string title, string message, string cancelButton)
         {

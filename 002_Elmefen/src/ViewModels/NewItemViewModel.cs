@@ -378,7 +378,7 @@ namespace Elmefen.ViewModels
                 {
                     Receipt.UpdatedBy = GlobalData.Staff.Name;
                     Receipt.UpdatedOn = DateTime.Now;
-                    await Bill.UpdateItemAsync(Receipt);
+                    await Bill.UpdateItemAsync(Receipt, DeletedItems);
                     // For a plain update, the SMS is sent only when printing was requested. New
                     // and reissued bills always send one.
                     if (print)
