@@ -181,7 +181,6 @@ namespace Elmefen.Tests
             Sign();
             WaitForDialog("Success");
             WaitFor(() => CurrentPage.BindingContext == list);
-            lock (Host.Dialogs) Host.Dialogs.Clear();
             return Data.GetItemAsync(bill.Receipt.Id.ToString());
         }
     }
