@@ -5,10 +5,12 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Windows.Input;
 using Elmefen.Models;
 using Elmefen.Services;
 using Elmefen.ViewModels;
 using Phone;
+using Prism.Commands;
 using SmsApi;
 using SQLite;
 using Xamarin.Forms;
@@ -146,6 +148,12 @@ namespace Elmefen.Tests
         {
             SignIn("superadmin", SuperadminPassword);
             return ViewModel<ItemsViewModel>();
+        }
+
+        /// <summary>Taps an entry of the side menu.</summary>
+        protected void Menu(Func<PrismMasterDetailPageViewModel, DelegateCommand> entry)
+        {
+            ((ICommand)entry((PrismMasterDetailPageViewModel)App.MainPage.BindingContext)).Execute(null);
         }
 
         protected void Sign()

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Windows.Input;
 using Elmefen.Models;
 using Elmefen.ViewModels;
 using Elmefen.Views;
@@ -58,19 +57,17 @@ namespace Elmefen.Tests
             AddStaff(new Staff());
             SignIn("sam", "pw");
             ViewModel<ItemsViewModel>();
-            var menu = (PrismMasterDetailPageViewModel)App.MainPage.BindingContext;
 
-            ((ICommand)menu.UsersCommand).Execute(null);
-            ((ICommand)menu.SettingsCommand).Execute(null);
+            Menu(m => m.UsersCommand);
+            Menu(m => m.SettingsCommand);
             Assert.IsType<ItemsPage>(CurrentPage);
 
             GlobalData.Staff.AllowUserManagement = true;
-            ((ICommand)menu.UsersCommand).Execute(null);
+            Menu(m => m.UsersCommand);
             Assert.IsType<StaffPageList>(CurrentPage);
 
             GlobalData.Staff.AllowSettings = true;
-            menu = (PrismMasterDetailPageViewModel)App.MainPage.BindingContext;
-            ((ICommand)menu.SettingsCommand).Execute(null);
+            Menu(m => m.SettingsCommand);
             Assert.IsType<SettingsPage>(CurrentPage);
         }
 
@@ -78,15 +75,12 @@ namespace Elmefen.Tests
         public void MenuShowsPaymentsAndLogsOut()
         {
             SignInAsSuperadmin();
-            var menu = (PrismMasterDetailPageViewModel)App.MainPage.BindingContext;
-            ((ICommand)menu.UsersCommand).Execute(null);
+            Menu(m => m.UsersCommand);
 
-            menu = (PrismMasterDetailPageViewModel)App.MainPage.BindingContext;
-            ((ICommand)menu.PaymentsCommand).Execute(null);
+            Menu(m => m.PaymentsCommand);
             Assert.IsType<ItemsPage>(CurrentPage);
 
-            menu = (PrismMasterDetailPageViewModel)App.MainPage.BindingContext;
-            ((ICommand)menu.LogoutCommand).Execute(null);
+            Menu(m => m.LogoutCommand);
             Assert.IsType<LoginPage>(CurrentPage);
             Assert.True(CurrentPage.IsPlatformEnabled);
             SignInAsSuperadmin();
