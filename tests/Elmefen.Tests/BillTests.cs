@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Elmefen.Models;
 using Elmefen.ViewModels;
 using Elmefen.Views;
@@ -47,7 +48,7 @@ namespace Elmefen.Tests
         }
 
         [Fact]
-        public void BlankSignatureStaysOnThePad()
+        public async Task BlankSignatureStaysOnThePad()
         {
             var list = SignInAsSuperadmin();
             NewBill(list, "Party", 100).SaveCommand.Execute(null);
@@ -56,7 +57,7 @@ namespace Elmefen.Tests
 
             WaitForDialog("Alert");
             Assert.IsType<Views.SignaturePad>(CurrentPage);
-            Assert.Empty(Data.GetItemsAsync(DateTime.Today, DateTime.Today, null).GetAwaiter().GetResult());
+            Assert.Empty(await Data.GetItemsAsync(DateTime.Today, DateTime.Today, null));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Elmefen.Models;
 using Elmefen.ViewModels;
 using Elmefen.Views;
@@ -67,7 +68,7 @@ namespace Elmefen.Tests
         }
 
         [Fact]
-        public void UsernameAndPasswordAreRequired()
+        public async Task UsernameAndPasswordAreRequired()
         {
             OpenUsers().AddItemCommand.Execute(null);
             var form = ViewModel<NewStaffViewModel>();
@@ -80,7 +81,7 @@ namespace Elmefen.Tests
             WaitFor(() => Dialogs("Alert").Count == 2);
             Assert.Equal(new[] { "Username is required", "Password is required" }, Dialogs("Alert").Select(d => d.Message));
             Assert.IsType<NewStaffPage>(CurrentPage);
-            Assert.Empty(Data.GetStaffAsync().Result);
+            Assert.Empty(await Data.GetStaffAsync());
         }
     }
 }
