@@ -73,7 +73,7 @@ namespace Phone
             return Answers.TryDequeue(out var answer) ? (T)answer : otherwise;
         }
 
-        /// <summary>Shows the page, and the pages it holds, as the platform does once they are on screen.</summary>
+        /// <summary>Shows the page as the platform does once it is on screen.</summary>
         private static void Show(Element element)
         {
             if (element is Page page)
@@ -81,9 +81,15 @@ namespace Phone
                 page.IsPlatformEnabled = true;
                 page.SendAppearing();
             }
+        }
+
+        /// <summary>Shows the page and the pages it holds, which were added before it was attached.</summary>
+        private static void ShowAll(Element element)
+        {
+            Show(element);
             foreach (var child in ((IElementController)element).LogicalChildren)
             {
-                Show(child);
+                ShowAll(child);
             }
         }
 
@@ -97,17 +103,11 @@ namespace Phone
                 {
                     if (e.PropertyName == nameof(Application.MainPage))
                     {
-                        Show(application.MainPage);
+                        ShowAll(application.MainPage);
                     }
                 };
-                application.ModalPushed += (sender, e) => Show(e.Modal);
-                application.DescendantAdded += (sender, e) =>
-                {
-                    if (e.Element is Page page)
-                    {
-                        Show(page);
-                    }
-                };
+                application.ModalPushed += (sender, e) => ShowAll(e.Modal);
+                application.DescendantAdded += (sender, e) => Show(e.Element);
             }
         }
     }
