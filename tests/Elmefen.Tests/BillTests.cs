@@ -154,7 +154,7 @@ namespace Elmefen.Tests
             Data.AddItemAsync(new BillReceipt { Party = "Gamma", Ref = "R-3" });
             Data.AddItemAsync(new BillReceipt { Party = "Alpha Old", BillDate = DateTime.Today.AddDays(-3) });
 
-            list.Term = "Alpha";
+            list.Term = "alpha";
             list.SearchCommand.Execute(null);
             WaitFor(() => list.Items.Count == 2);
             list.FromDate = DateTime.Today.AddDays(-3);

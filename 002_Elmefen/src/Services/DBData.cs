@@ -99,7 +99,7 @@ namespace Elmefen.Services
 
         /// <summary>
         /// The bills dated from startDate's day to endDate's day, and, where term is not empty, whose
-        /// Ref or Party holds it.
+        /// Ref or Party holds it, whatever the case.
         /// </summary>
         public Task<IEnumerable<BillReceipt>> GetItemsAsync(DateTime startDate, DateTime endDate, string term)
         {
@@ -108,7 +108,7 @@ namespace Elmefen.Services
             var query = db.Table<BillReceipt>().Where(b => b.BillDate >= from && b.BillDate < to);
             if (!string.IsNullOrEmpty(term))
             {
-                query = query.Where(b => b.Ref.Contains(term) || b.Party.Contains(term));
+                query = query.Where(b => b.Ref.ToLower().Contains(term.ToLower()) || b.Party.ToLower().Contains(term.ToLower()));
             }
             return Task.FromResult<IEnumerable<BillReceipt>>(query.ToList());
         }
