@@ -19,7 +19,7 @@ namespace Elmefen.Tests
         public void ExportWritesThePaymentsOfTheFilteredBillsAndSharesTheFile()
         {
             var list = SignInAsSuperadmin();
-            var late = AddBill("Late", DateTime.Today.AddHours(15), new BillPayment { PaymentType = "Cash", Amount = 10 }, new BillPayment { PaymentType = "Card", Amount = 20, Ref = "C-1" });
+            var late = AddBill("Late, Jr.", DateTime.Today.AddHours(15), new BillPayment { PaymentType = "Cash", Amount = 10 }, new BillPayment { PaymentType = "Card", Amount = 20, Ref = "C-1" });
             var early = AddBill("Early", DateTime.Today.AddHours(9), new BillPayment { PaymentType = "Cheque", Amount = 30 });
             AddBill("Old", DateTime.Today.AddDays(-2), new BillPayment { PaymentType = "Cash", Amount = 40 });
 
@@ -32,9 +32,9 @@ namespace Elmefen.Tests
             Assert.Equal(new[]
             {
                 "Id,SNo Number,New SNO,Date,Bill Number,Gate Pass Number,Party Name,Contact Number,Refference,Payer Name,Payment Type,Amount,Payment Ref,Created By,Created On,Updated By",
-                $"{early.Id},{early.BillNumber},,{today},,,Early,,,,Cheque,30,,Sam,{early.CreatedOn:dd/MM/yyyy hh:mm},",
-                $"{late.Id},{late.BillNumber},,{today},,,Late,,,,Cash,10,,Sam,{late.CreatedOn:dd/MM/yyyy hh:mm},",
-                $"{late.Id},{late.BillNumber},,{today},,,Late,,,,Card,20,C-1,Sam,{late.CreatedOn:dd/MM/yyyy hh:mm},",
+                $"{early.Id},{early.BillNumber},,{today},,,Early,,,,Cheque,30,,Sam,{early.CreatedOn:dd/MM/yyyy HH:mm},",
+                $"{late.Id},{late.BillNumber},,{today},,,\"Late, Jr.\",,,,Cash,10,,Sam,{late.CreatedOn:dd/MM/yyyy HH:mm},",
+                $"{late.Id},{late.BillNumber},,{today},,,\"Late, Jr.\",,,,Card,20,C-1,Sam,{late.CreatedOn:dd/MM/yyyy HH:mm},",
             }, File.ReadAllLines(path));
         }
 

@@ -158,7 +158,7 @@ namespace Elmefen.Services
             }
             catch (Exception ex)
             {
-                await pageDialogService.DisplayActionSheetAsync("Error", ex.Message, "Ok");
+                await pageDialogService.DisplayAlertAsync("Error", ex.Message, "Ok");
                 return false;
             }
         }

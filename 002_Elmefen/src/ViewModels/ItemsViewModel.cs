@@ -74,8 +74,8 @@ namespace Elmefen.ViewModels
                 {
                     // One row is written per payment, so a receipt with three payments gives three
                     // rows that repeat the receipt columns, and a receipt with no payments writes
-                    // no row at all. Values are joined unquoted, so a comma inside a field shifts
-                    // the columns after it.
+                    // no row at all. A text value that holds a comma, a quote or a line break is
+                    // quoted, so it stays in its column.
                     file.WriteLine("Id,SNo Number,New SNO,Date,Bill Number,Gate Pass Number,Party Name,Contact Number,Refference,Payer Name,Payment Type,Amount,Payment Ref,Created By,Created On,Updated By");
                     foreach (var d in data)
                     {
@@ -83,7 +83,7 @@ namespace Elmefen.ViewModels
                         // only for their receipt fields and their Payments are not read.
                         foreach (var p in Bill.GetItemAsync(d.Id.ToString()).Payments)
                         {
-                            file.WriteLine(d.Id.ToString() + "," + d.BillNumber + "," + ((string.IsNullOrEmpty(d.NewBillNumber) ? "" : d.NewBillNumber)) + "," + d.BillDate.ToString("dd/MM/yyyy") + "," + (string.IsNullOrEmpty(d.BillNumberCustom) ? "" : d.BillNumberCustom) + "," + (string.IsNullOrEmpty(d.GatePassNumber) ? "" : d.GatePassNumber) + "," + d.Party + "," + d.ContactNumber + "," + d.Ref + "," + d.PayerName + "," + p.PaymentType + "," + p.Amount.ToString() + "," + p.Ref + "," + d.CreatedBy + "," + d.CreatedOn.ToString("dd/MM/yyyy hh:mm") + "," + ((string.IsNullOrEmpty(d.UpdatedBy) ? "" : d.UpdatedBy)));
+                            file.WriteLine(d.Id.ToString() + "," + Csv(d.BillNumber) + "," + Csv((string.IsNullOrEmpty(d.NewBillNumber) ? "" : d.NewBillNumber)) + "," + d.BillDate.ToString("dd/MM/yyyy") + "," + Csv(string.IsNullOrEmpty(d.BillNumberCustom) ? "" : d.BillNumberCustom) + "," + Csv(string.IsNullOrEmpty(d.GatePassNumber) ? "" : d.GatePassNumber) + "," + Csv(d.Party) + "," + Csv(d.ContactNumber) + "," + Csv(d.Ref) + "," + Csv(d.PayerName) + "," + p.PaymentType + "," + p.Amount.ToString() + "," + Csv(p.Ref) + "," + Csv(d.CreatedBy) + "," + d.CreatedOn.ToString("dd/MM/yyyy HH:mm") + "," + Csv((string.IsNullOrEmpty(d.UpdatedBy) ? "" : d.UpdatedBy)));
                         }
                     }
                 }
@@ -96,6 +96,16 @@ namespace Elmefen.ViewModels
                 });
             }
         }
+        /// <summary>
+        /// Quotes a CSV value that holds a comma, a quote or a line break, doubling its quotes.
+        /// </summary>
+        private static string Csv(string value)
+        {
+            if (value == null || value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0)
+                return value;
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+
         public async override void OnNavigatedTo(INavigationParameters parameters)
         {
             await ExecuteLoadItemsCommand();
@@ -112,8 +122,8 @@ namespace Elmefen.ViewModels
         }
 
         /// <summary>
-        /// Any exception from the query is swallowed and leaves Items empty or partly filled. The
-        /// finally block always clears IsBusy.
+        /// An exception from the query is shown to the user and leaves Items empty or partly filled.
+        /// The finally block always clears IsBusy.
         /// </summary>
         private async Task ExecuteLoadItemsCommand()
         {
@@ -126,8 +136,9 @@ namespace Elmefen.ViewModels
                     Items.Add(item);
                 RaisePropertyChanged(nameof(Items));
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                await pageDialogService.DisplayAlertAsync("Alert", e.Message, "Ok");
             }
             finally
             {
