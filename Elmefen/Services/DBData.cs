@@ -31,16 +31,16 @@ namespace Elmefen.Services
             return setting == null ? defaultValue : setting.Value;
         }
 
-        public void UpdateSetting(string key, string defaultValue = "")
+        public void UpdateSetting(string key, string value = "")
         {
             var setting = db.Table<AppSetting>().FirstOrDefault(s => s.Key == key);
             if (setting == null)
             {
-                db.Insert(new AppSetting { Key = key, Value = defaultValue });
+                db.Insert(new AppSetting { Key = key, Value = value });
             }
             else
             {
-                setting.Value = defaultValue;
+                setting.Value = value;
                 db.Update(setting);
             }
         }
@@ -61,7 +61,7 @@ namespace Elmefen.Services
             return UpdateItemAsync(item);
         }
 
-        public Task<bool> UpdateItemAsync(BillReceipt item, List<BillPayment> DeletedItem = null)
+        public Task<bool> UpdateItemAsync(BillReceipt item, List<BillPayment> deletedItems = null)
         {
             db.Update(item);
             foreach (var payment in item.Payments)
@@ -72,7 +72,7 @@ namespace Elmefen.Services
                 else
                     db.Update(payment);
             }
-            foreach (var payment in DeletedItem ?? new List<BillPayment>())
+            foreach (var payment in deletedItems ?? new List<BillPayment>())
             {
                 db.Delete<BillPayment>(payment.Id);
             }
@@ -87,7 +87,7 @@ namespace Elmefen.Services
             return Task.FromResult(true);
         }
 
-        public BillReceipt GetItemAsync(string id)
+        public BillReceipt GetItem(string id)
         {
             var item = db.Find<BillReceipt>(int.Parse(id));
             if (item != null)
@@ -131,7 +131,7 @@ namespace Elmefen.Services
             return Task.FromResult(true);
         }
 
-        public Staff GetStaffAsync(string id)
+        public Staff GetStaff(string id)
         {
             return db.Find<Staff>(int.Parse(id));
         }

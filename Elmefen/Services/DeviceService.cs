@@ -111,16 +111,16 @@ namespace Elmefen.Services
                 text += PrintSummary("Total", $"{bill.Payments.Sum(x => x.Amount):0.00}", charactersPerLine);
 
                 text = text + new Util().ConvertToWords($"{bill.Payments.Sum(x => x.Amount):0.00}") + "\n";
-                byte[] datas = DependencyService.Get<IBlueToothService>().LoadImage(bill.Signature);
-                byte[] datas2 = null;
+                byte[] signature = DependencyService.Get<IBlueToothService>().LoadImage(bill.Signature);
+                byte[] staffSignature = null;
                 if (!string.IsNullOrEmpty(bill.StaffSignature))
                 {
-                    datas2 = DependencyService.Get<IBlueToothService>().LoadImage(bill.StaffSignature);
+                    staffSignature = DependencyService.Get<IBlueToothService>().LoadImage(bill.StaffSignature);
                 }
 
                 text += "\n";
 
-                string text2 = text;
+                string receipt = text;
                 text = string.Empty;
 
                 if (!string.IsNullOrEmpty(bill.StaffSignature))
@@ -153,7 +153,7 @@ namespace Elmefen.Services
                 {
                     text += PrintCharacters(" ", charactersPerLine);
                 }
-                await DependencyService.Get<IBlueToothService>().Print(_printerId, text2, text, datas, datas2, bill.PayerName);
+                await DependencyService.Get<IBlueToothService>().Print(_printerId, receipt, text, signature, staffSignature, bill.PayerName);
                 return true;
             }
             catch (Exception ex)

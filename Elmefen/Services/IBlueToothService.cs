@@ -7,7 +7,7 @@ namespace Elmefen.Services
     {
         IList<string> GetDeviceList();
         Task Print(string deviceName, string text);
-        Task Print(string deviceName, string text1, string text2, byte[] buffer, byte[] datas2, string payerName);
+        Task Print(string deviceName, string receipt, string footer, byte[] signature, byte[] staffSignature, string payerName);
 
         byte[] LoadImage(string base64Img);
     }

@@ -8,15 +8,15 @@ namespace Elmefen.Services
     public interface IDataStore<T>
     {
         Task<bool> AddItemAsync(T item);
-        Task<bool> UpdateItemAsync(T item, List<BillPayment> DeletedItem = null);
+        Task<bool> UpdateItemAsync(T item, List<BillPayment> deletedItems = null);
         Task<bool> DeleteItemAsync(string id);
-        T GetItemAsync(string id);
+        T GetItem(string id);
         Task<IEnumerable<T>> GetItemsAsync(DateTime startDate, DateTime endDate, string term);
         string GetAppSetting(string key, string defaultValue = "");
-        void UpdateSetting(string key, string defaultValue = "");
+        void UpdateSetting(string key, string value = "");
         Task<bool> DeleteStaffAsync(string id);
         bool Reset();
-        Staff GetStaffAsync(string id);
+        Staff GetStaff(string id);
         Staff LoginUser(string username, string password);
         Task<IEnumerable<Staff>> GetStaffAsync();
         Task<bool> UpdateStaff(Staff staff);

@@ -5,7 +5,7 @@ namespace Elmefen.Services
 {
     public interface IDeviceService
     {
-        Task<bool> PrintReceipt(BillReceipt saleInvoice, string billType, bool highPriority = false);
+        Task<bool> PrintReceipt(BillReceipt bill, string billType, bool highPriority = false);
 
         Task<string> SendSMS(BillReceipt bill);
 

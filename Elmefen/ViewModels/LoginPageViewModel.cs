@@ -34,8 +34,8 @@ namespace Elmefen.ViewModels
         {
             // Both credentials are read from app settings, and the second argument is the value
             // used when no setting is stored.
-            string _u = Data.GetAppSetting("Username", "superadmin");
-            string _p = Data.GetAppSetting("Password", "<default-password>");
+            string superadminUsername = Data.GetAppSetting("Username", "superadmin");
+            string superadminPassword = Data.GetAppSetting("Password", "<default-password>");
             if (!string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password))
             {
                 // LoginUser runs before the superadmin check, even when the superadmin credentials
@@ -43,7 +43,7 @@ namespace Elmefen.ViewModels
                 var user = Data.LoginUser(Username, Password);
                 // The superadmin check wins over a staff record with the same credentials. It uses
                 // an ordinal, case-sensitive comparison.
-                if (Username.Equals(_u) && Password.Equals(_p))
+                if (Username.Equals(superadminUsername) && Password.Equals(superadminPassword))
                 {
                     // The superadmin is given a Staff object built in memory with every permission
                     // enabled; it is not loaded from the store.

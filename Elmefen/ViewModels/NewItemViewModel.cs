@@ -223,9 +223,7 @@ namespace Elmefen.ViewModels
                  if (parameters.ContainsKey("Id"))
                  {
                         Id = parameters.GetValue<int>("Id");
-                        // Despite its name, GetItemAsync is used synchronously and returns the
-                        // receipt itself.
-                        Receipt = Bill.GetItemAsync(Id.ToString());
+                        Receipt = Bill.GetItem(Id.ToString());
                         Payments.Clear();
                         foreach (var item in Receipt.Payments)
                             Payments.Add(item);
@@ -339,7 +337,7 @@ namespace Elmefen.ViewModels
                     Receipt.CreatedOn = DateTime.Now;
                     Receipt.UpdatedOn = Receipt.CreatedOn;
                     Receipt.CreatedBy = GlobalData.Staff.Name;
-                    int OldBill = Receipt.Id;
+                    int oldBillId = Receipt.Id;
                     // Resetting the receipt Id and each payment's Id and BillReceiptId to zero
                     // makes AddItemAsync insert new rows instead of overwriting the old bill's
                     // rows.
@@ -354,7 +352,7 @@ namespace Elmefen.ViewModels
                     await Bill.AddItemAsync(Receipt);
                     // The old receipt is reloaded from the store, so its stored fields stay
                     // unchanged apart from the revision markers set below.
-                    BillReceipt receipt = Bill.GetItemAsync(OldBill.ToString());
+                    BillReceipt receipt = Bill.GetItem(oldBillId.ToString());
                     receipt.UpdatedOn = Receipt.CreatedOn;
                     receipt.UpdatedBy = GlobalData.Staff.Name;
                     receipt.IsRevised = true;

@@ -57,7 +57,7 @@ namespace Elmefen.ViewModels
 
         async void OnPrintCommandExecuted(object obj)
         {
-            await SaveBill(true);
+            await SaveStaff(true);
         }
 
         async void OnCancel()
@@ -75,7 +75,7 @@ namespace Elmefen.ViewModels
                  if (parameters.ContainsKey("Id"))
                  {
                         Id = parameters.GetValue<int>("Id");
-                        Staff = Bill.GetStaffAsync(Id.ToString());               
+                        Staff = Bill.GetStaff(Id.ToString());               
                  }
                  else if(parameters.ContainsKey("flag"))
                  {
@@ -90,10 +90,10 @@ namespace Elmefen.ViewModels
 
         async void OnSaveCommandExecuted()
         {
-            await SaveBill(false);
+            await SaveStaff(false);
         }
 
-        async Task SaveBill(bool print)
+        async Task SaveStaff(bool print)
         {
 
             try

@@ -27,18 +27,18 @@ namespace BluetoothPrinter
             return Task.CompletedTask;
         }
 
-        /// <summary>Prints text1, a line for each image, the payer's name, then text2.</summary>
-        public Task Print(string deviceName, string text1, string text2, byte[] buffer, byte[] datas2, string payerName)
+        /// <summary>Prints the receipt, a line for each image, the payer's name, then the footer.</summary>
+        public Task Print(string deviceName, string receipt, string footer, byte[] signature, byte[] staffSignature, string payerName)
         {
-            var paper = new StringBuilder(text1);
-            foreach (var image in new[] { buffer, datas2 })
+            var paper = new StringBuilder(receipt);
+            foreach (var image in new[] { signature, staffSignature })
             {
                 if (image != null)
                 {
                     paper.Append("[image: ").Append(image.Length).Append(" bytes]\n");
                 }
             }
-            paper.Append(payerName).Append('\n').Append(text2);
+            paper.Append(payerName).Append('\n').Append(footer);
             return Print(deviceName, paper.ToString());
         }
 

@@ -189,7 +189,7 @@ namespace Elmefen.Tests
             Sign();
             WaitForDialog("Success");
             WaitFor(() => CurrentPage.BindingContext == list);
-            return Data.GetItemAsync(bill.Receipt.Id.ToString());
+            return Data.GetItem(bill.Receipt.Id.ToString());
         }
     }
 }

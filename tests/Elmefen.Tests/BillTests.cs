@@ -88,7 +88,7 @@ namespace Elmefen.Tests
             Sign();
             WaitForDialog("Success");
 
-            var updated = Data.GetItemAsync(stored.Id.ToString());
+            var updated = Data.GetItem(stored.Id.ToString());
             Assert.Equal(("New Party", "Super Admin"), (updated.Party, updated.UpdatedBy));
             Assert.Equal(new[] { 200m, 300m }, updated.Payments.Select(p => p.Amount));
             Assert.Single(list.Items);
@@ -110,8 +110,8 @@ namespace Elmefen.Tests
             Sign();
             WaitFor(() => list.Items.Count == 2);
 
-            var revised = Data.GetItemAsync(old.Id.ToString());
-            var added = Data.GetItemAsync(list.Items.Max(b => b.Id).ToString());
+            var revised = Data.GetItem(old.Id.ToString());
+            var added = Data.GetItem(list.Items.Max(b => b.Id).ToString());
             Assert.Equal((true, added.BillNumber, "Sam"), (revised.IsRevised, revised.NewBillNumber, revised.UpdatedBy));
             Assert.Equal(100m, revised.Payments.Single().Amount);
             Assert.Equal((false, 150m), (added.IsRevised, added.Payments.Single().Amount));
@@ -132,7 +132,7 @@ namespace Elmefen.Tests
             Host.Answers.Enqueue(false);
             bill.DeleteCommand.Execute(null);
             WaitForDialog("Alert");
-            Assert.NotNull(Data.GetItemAsync(stored.Id.ToString()));
+            Assert.NotNull(Data.GetItem(stored.Id.ToString()));
 
             GlobalData.Staff.AllowDelete = false;
             bill.DeleteCommand.Execute(null);
@@ -142,7 +142,7 @@ namespace Elmefen.Tests
 
             WaitFor(() => list.Items.Count == 0);
             Assert.Equal(2, Dialogs("Alert").Count);
-            Assert.Null(Data.GetItemAsync(stored.Id.ToString()));
+            Assert.Null(Data.GetItem(stored.Id.ToString()));
         }
 
         [Fact]

@@ -56,7 +56,7 @@ namespace Elmefen.Tests
             Host.Answers.Enqueue(false);
             ViewModel<NewStaffViewModel>().SaveCommand.Execute(null);
             WaitForDialog("Success");
-            var kept = Data.GetStaffAsync(staff.Id.ToString());
+            var kept = Data.GetStaff(staff.Id.ToString());
             Assert.Equal(("Samuel", "old"), (kept.Name, kept.Signature));
 
             users.ItemTapped.Execute(WaitFor(() => users.Items.SingleOrDefault(s => s.Name == "Samuel")));
@@ -64,7 +64,7 @@ namespace Elmefen.Tests
             ViewModel<NewStaffViewModel>().SaveCommand.Execute(null);
             Sign();
             WaitFor(() => Dialogs("Success").Count == 2);
-            Assert.NotEqual("old", Data.GetStaffAsync(staff.Id.ToString()).Signature);
+            Assert.NotEqual("old", Data.GetStaff(staff.Id.ToString()).Signature);
         }
 
         [Fact]
