@@ -24,8 +24,7 @@ namespace Elmefen.Services
 
         public async Task<bool> PrintReceipt(BillReceipt bill, string billType, bool highPriority = false)
         {
-            string text;
-            text = "\x001b" + "@"; // Reset command
+            string text = "\x001b" + "@"; // Reset command
             text += "\x001b" + "E" + "\x0001"; // Bold command
 
             // Dev seetings->

@@ -83,7 +83,7 @@ namespace Elmefen.ViewModels
                         // only for their receipt fields and their Payments are not read.
                         foreach (var p in Bill.GetItem(d.Id.ToString()).Payments)
                         {
-                            file.WriteLine(d.Id.ToString() + "," + Csv(d.BillNumber) + "," + Csv((string.IsNullOrEmpty(d.NewBillNumber) ? "" : d.NewBillNumber)) + "," + d.BillDate.ToString("dd/MM/yyyy") + "," + Csv(string.IsNullOrEmpty(d.BillNumberCustom) ? "" : d.BillNumberCustom) + "," + Csv(string.IsNullOrEmpty(d.GatePassNumber) ? "" : d.GatePassNumber) + "," + Csv(d.Party) + "," + Csv(d.ContactNumber) + "," + Csv(d.Ref) + "," + Csv(d.PayerName) + "," + p.PaymentType + "," + p.Amount.ToString() + "," + Csv(p.Ref) + "," + Csv(d.CreatedBy) + "," + d.CreatedOn.ToString("dd/MM/yyyy HH:mm") + "," + Csv((string.IsNullOrEmpty(d.UpdatedBy) ? "" : d.UpdatedBy)));
+                            file.WriteLine(d.Id.ToString() + "," + Csv(d.BillNumber) + "," + Csv(string.IsNullOrEmpty(d.NewBillNumber) ? "" : d.NewBillNumber) + "," + d.BillDate.ToString("dd/MM/yyyy") + "," + Csv(string.IsNullOrEmpty(d.BillNumberCustom) ? "" : d.BillNumberCustom) + "," + Csv(string.IsNullOrEmpty(d.GatePassNumber) ? "" : d.GatePassNumber) + "," + Csv(d.Party) + "," + Csv(d.ContactNumber) + "," + Csv(d.Ref) + "," + Csv(d.PayerName) + "," + p.PaymentType + "," + p.Amount.ToString() + "," + Csv(p.Ref) + "," + Csv(d.CreatedBy) + "," + d.CreatedOn.ToString("dd/MM/yyyy HH:mm") + "," + Csv(string.IsNullOrEmpty(d.UpdatedBy) ? "" : d.UpdatedBy));
                         }
                     }
                 }

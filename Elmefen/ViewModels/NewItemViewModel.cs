@@ -344,11 +344,11 @@ namespace Elmefen.ViewModels
                     Receipt.Id = 0;
                     Receipt.UpdatedBy = null;
                     Receipt.IsRevised = false;
-                    Receipt.Payments.ForEach(new Action<BillPayment>((BillPayment d) =>
+                    Receipt.Payments.ForEach(d =>
                     {
                         d.Id = 0;
                         d.BillReceiptId = 0;
-                    }));
+                    });
                     await Bill.AddItemAsync(Receipt);
                     // The old receipt is reloaded from the store, so its stored fields stay
                     // unchanged apart from the revision markers set below.
